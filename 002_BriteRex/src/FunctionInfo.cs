@@ -1,0 +1,35 @@
+namespace BriteRex
+{
+	public partial class FunctionInfo
+	{
+		public unsafe FunctionInfo(tagFUNCTIONINFO* pFuncInfo)
+		{
+			// Only the pointers are copied, so these strings still live in the native structure's
+			// memory.
+			this.lpstrName = pFuncInfo->lpstrName;
+			this.lpstrParameters = pFuncInfo->lpstrParameters;
+			this.lpstrDescription = pFuncInfo->lpstrDescription;
+			this.lpfnMyCFunction = pFuncInfo->lpfnMyCFunction;
+			this.returnType = pFuncInfo->returnType;
+			this.nArgs = pFuncInfo->nArgs;
+			// Always ten slots regardless of nArgs; entries past nArgs stay zero.
+			this.argType = new uint[10];
+			for (uint num = 0U; num < this.nArgs; num += 1U)
+			{
+				this.argType[num] = pFuncInfo->argType[num];
+			}
+		}
+
+		public unsafe sbyte* lpstrName;
+
+		public unsafe sbyte* lpstrParameters;
+
+		public unsafe sbyte* lpstrDescription;
+
+		public uint returnType;
+
+		public uint nArgs;
+
+		public uint[] argType;
+	}
+}
