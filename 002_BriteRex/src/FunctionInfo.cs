@@ -19,17 +19,5 @@ namespace BriteRex
 				this.argType[num] = pFuncInfo->argType[num];
 			}
 		}
-
-		public unsafe sbyte* lpstrName;
-
-		public unsafe sbyte* lpstrParameters;
-
-		public unsafe sbyte* lpstrDescription;
-
-		public uint returnType;
-
-		public uint nArgs;
-
-		public uint[] argType;
 	}
 }
