@@ -66,8 +66,7 @@ namespace BriteRex
 
         internal static string AssemblyTitle {
             get {
-                object[] customAttributes = ExecAssembly.GetCustomAttributes(false);
-                return customAttributes.OfType<AssemblyTitleAttribute>().FirstOrDefault()?.Title ?? Path.GetFileNameWithoutExtension(AssemblyFileName);
+                return ExecAssembly.GetCustomAttributes(false).OfType<AssemblyTitleAttribute>().FirstOrDefault()?.Title ?? Path.GetFileNameWithoutExtension(AssemblyFileName);
             }
         }
 
@@ -156,10 +155,10 @@ namespace BriteRex
 
         public bool NumericEvaluation(Term value, TNumber[] args, ref TNumber result) {
             // comprobar es que realmente manejamos este "término"
-            var termName = new { Name = value.Text, value.Type, value.ArgsCount };
+            var termKey = new { Name = value.Text, value.Type, value.ArgsCount };
             // Anonymous types with the same property names, types and order compare by value, so a
             // term matches only when name, type and argument count all agree.
-            var found = _functions.Find(f => termName.Equals(new { Name = f.Text, f.Type, f.ArgsCount }));
+            var found = _functions.Find(f => termKey.Equals(new { Name = f.Text, f.Type, f.ArgsCount }));
             if (found == null) {
                 return false;
             }
@@ -170,14 +169,14 @@ namespace BriteRex
                 return false;
             }
 
-            var boolean = false;
+            var handled = false;
             try {
                 // llamar a la función que calcula en la clase "Manager" dentro de la librería
                 object[] param = { value, args, result };
                 // The callee writes its result into param[2] as a by-ref argument, so the array
                 // must be read back afterwards; the local result is not updated by InvokeMember
                 // itself.
-                boolean = (bool)_manager.InvokeMember("NumericEvaluation", BindingFlags.Public | BindingFlags.Static | BindingFlags.InvokeMethod, null, null, param);
+                handled = (bool)_manager.InvokeMember("NumericEvaluation", BindingFlags.Public | BindingFlags.Static | BindingFlags.InvokeMethod, null, null, param);
                 result = (TNumber)param[2];
             } catch (Exception e) {
                 // Reflection wraps the callee's exception in a TargetInvocationException, so the
@@ -189,7 +188,7 @@ namespace BriteRex
 
             // El cálculo de la función ha ido bien
             // devolvemos el valor "true" y sustituimos el resultado
-            return boolean;
+            return handled;
         }
 
         public void Dispose() {

@@ -14,9 +14,9 @@ namespace BriteRex
 			this.nArgs = pFuncInfo->nArgs;
 			// Always ten slots regardless of nArgs; entries past nArgs stay zero.
 			this.argType = new uint[10];
-			for (uint num = 0U; num < this.nArgs; num += 1U)
+			for (uint i = 0; i < this.nArgs; i++)
 			{
-				this.argType[num] = pFuncInfo->argType[num];
+				this.argType[i] = pFuncInfo->argType[i];
 			}
 		}
 	}
